@@ -30,7 +30,7 @@ public class PrologueLoader : MonoBehaviour
 
     void Awake()
     {
-        StartCoroutine(LoadNewScene());
+        StartCoroutine("LoadNewScene");
         StartCoroutine("Type");
     }
 
