@@ -13,7 +13,7 @@ using Xunit;
 public class GameTests
 {
     /// <summary>Builds the scene (null goes on in the current one), runs the typed commands and
-    /// returns what they printed.</summary>
+    /// returns what they printed, with \n line ends.</summary>
     static string Run(string scene, params string[] commands)
     {
         if (scene != null)
@@ -27,7 +27,7 @@ public class GameTests
                 Host.Do(c);
         }
         finally { Console.SetOut(console); }
-        return printed.ToString();
+        return printed.ToString().Replace("\r", "");
     }
 
     static T Get<T>(string name) where T : Component => Engine.Find(name).GetComponent<T>();
@@ -108,7 +108,7 @@ public class GameTests
 
         Assert.Contains("load scene 3", Run(null, "enter Finished", "wait 0.1"));
         Assert.Equal("no object Finished\nno object CollarCheck\nno object RoomEntryCheck\nno object OpenElev\n",
-            Run(null, "enter Finished", "enter CollarCheck", "enter RoomEntryCheck", "enter OpenElev").Replace("\r", ""));
+            Run(null, "enter Finished", "enter CollarCheck", "enter RoomEntryCheck", "enter OpenElev"));
         Assert.NotNull(Engine.Find("Pod"));
     }
 
@@ -124,7 +124,7 @@ public class GameTests
         log = Run(null, "wait 61");
         Assert.True(DataManager.Ins.dying);
         Assert.False(Get<FirstPersonController>("Player").CanRotate);
-        Assert.Contains("anim Camera CollarDeath\nsound Source10 g3c12", log.Replace("\r", ""));
+        Assert.Contains("anim Camera CollarDeath\nsound Source10 g3c12", log);
         Assert.True(AudioManager.Ins.audioSources[10].bypassReverbZones);
         Assert.False(Active("DeathScreen4"));
         Run(null, "wait 12");
@@ -171,7 +171,7 @@ public class GameTests
         Assert.True(Get<Light>("Flashlight").color.g < 0.1f);
         Assert.Contains("sound Source4 g0c13", Run(null, "wait 60"));
         Assert.False(Get<Light>("Flashlight").enabled);
-        Assert.Equal("sound Source4 g0c12\n", Run(null, "key F").Replace("\r", ""));
+        Assert.Equal("sound Source4 g0c12\n", Run(null, "key F"));
         Assert.False(Get<Light>("Flashlight").enabled);
     }
 
@@ -303,11 +303,11 @@ public class GameTests
         Assert.DoesNotContain("Turn", Run("main", "wait 0.1", "look Valve1", "click", "enter PuzzleRoom1", "exit PuzzleRoom1", "click"));
         Assert.DoesNotContain("Turn", Run(null, "enter PuzzleRoom1", "look Node3a", "click"));
 
-        Assert.Equal("anim Valve2 Turn\n", Run(null, "call PressurePuzzle LoadValveData 2").Replace("\r", ""));
+        Assert.Equal("anim Valve2 Turn\n", Run(null, "call PressurePuzzle LoadValveData 2"));
         Run(null, "call PressurePuzzle LoadValveData 5");
         Assert.Equal((0, 8, 8), (Layer("Valve2"), Layer("Switch1"), Layer("Switch3")));
         Assert.Equal(new Color(0, 1, 0), Get<Light>("NoticeLight").color);
-        Assert.Equal("anim PuzzleDoor Open\n", Run(null, "call PressurePuzzle LoadData").Replace("\r", ""));
+        Assert.Equal("anim PuzzleDoor Open\n", Run(null, "call PressurePuzzle LoadData"));
         Assert.False(DataManager.Ins.valve2Turn || DataManager.Ins.pressureSolved);
     }
 
@@ -359,7 +359,7 @@ public class GameTests
         Assert.Contains("sound SeqSource0 EndRoomClip", log);
         Assert.Equal("Congratulations.", Get<Text>("Caption").text);
         Assert.Null(Engine.Find("OldRoom"));
-        Assert.Equal("no object RoomEntry\nno object EndRoomEnter\n", Run(null, "enter RoomEntry", "enter EndRoomEnter").Replace("\r", ""));
+        Assert.Equal("no object RoomEntry\nno object EndRoomEnter\n", Run(null, "enter RoomEntry", "enter EndRoomEnter"));
     }
 
     [Fact]
