@@ -138,8 +138,8 @@ public class PlayerBehavior : MonoBehaviour
 	#region Player Functions
 	/// <summary>
 	/// Counts down by frame time and keeps source 1 stopped while more than 110 seconds remain. It
-	/// starts source 1 on the second that rounds to 60. On the value that rounds to 0 it runs the
-	/// death sequence once, guarded by DataManager.Ins.dying.
+	/// starts source 1, unless it is already playing, on the second that rounds to 60. On the value
+	/// that rounds to 0 it runs the death sequence once, guarded by DataManager.Ins.dying.
 	/// </summary>
 	void Timer()
 	{
@@ -156,7 +156,7 @@ public class PlayerBehavior : MonoBehaviour
 		
 		if (timerValue < 110)
 		{
-			if (Mathf.Round(timerValue) == 60)
+			if (Mathf.Round(timerValue) == 60 && !soundPlayer[1].isPlaying)
 			{
 				playAudio(1, true);
 			}
@@ -594,7 +594,8 @@ public class PlayerBehavior : MonoBehaviour
 			}
 
 			// Rounding makes this fire once hidingWait drops under 0.5. hideDie limits PreDeath to
-			// one call, with 3 when crouched and 4 otherwise.
+			// one call, with 3 when crouched and 4 otherwise; the cooldown and reset run only when
+			// the roll passed.
 			if(Mathf.Round(hidingWait) == 0)
 			{
 				if (willDie && DataManager.Ins.playerCrouch && !hideDie)
@@ -607,7 +608,7 @@ public class PlayerBehavior : MonoBehaviour
 					CamManager.Ins.PreDeath(4);
 					hideDie = true;
 				}
-				else
+				else if (!willDie)
 				{
 					MonsterChase.Ins.canHideCheck = false;
 					cantCheck = true;

@@ -56,6 +56,10 @@ public class PressurePuzzle : MonoBehaviour
     /// Picks the switch order: 1 means 1, 2, 3; 2 means 2, 3, 1; 3 means 3, 1, 2.
     /// </summary>
     int puzzleChoice;
+    /// <summary>
+    /// True while PuzzleReset runs; a flip's tween then leaves its lever on layer 0.
+    /// </summary>
+    bool resetting;
 
     void Start()
     {
@@ -215,14 +219,15 @@ public class PressurePuzzle : MonoBehaviour
         {
             lever.layer = 0;
             // Relative move of 7.5 units up; the lever sits on layer 0 for the 0.2 s bounce and
-            // returns to layer 8 when the tween ends, so it cannot be flipped again mid-motion.
-            lever.transform.DOLocalMove(new Vector3(0.0f, 7.5f, 0.0f), 0.2f).SetRelative().SetEase(Ease.OutBounce).OnComplete(() => lever.layer = 8);
+            // returns to layer 8 when the tween ends, so it cannot be flipped again mid-motion. It
+            // stays on 0 during a reset or once the puzzle is solved.
+            lever.transform.DOLocalMove(new Vector3(0.0f, 7.5f, 0.0f), 0.2f).SetRelative().SetEase(Ease.OutBounce).OnComplete(() => { if (!resetting && !DataManager.Ins.pressureSolved) lever.layer = 8; });
             AudioManager.Ins.PlaySound(4, 7, 7);
         }
         else if (flip == false)
         {
             lever.layer = 0;
-            lever.transform.DOLocalMove(new Vector3(0.0f, -7.5f, 0.0f), 0.2f).SetRelative().SetEase(Ease.OutBounce).OnComplete(() => lever.layer = 8);
+            lever.transform.DOLocalMove(new Vector3(0.0f, -7.5f, 0.0f), 0.2f).SetRelative().SetEase(Ease.OutBounce).OnComplete(() => { if (!resetting && !DataManager.Ins.pressureSolved) lever.layer = 8; });
             AudioManager.Ins.PlaySound(4, 8, 7);
         }
 
@@ -492,6 +497,7 @@ public class PressurePuzzle : MonoBehaviour
     /// </summary>
     IEnumerator PuzzleReset()
     {
+        resetting = true;
         switch1.layer = 0;
         switch2.layer = 0;
         switch3.layer = 0;
@@ -524,6 +530,7 @@ public class PressurePuzzle : MonoBehaviour
             Flip(s3Flip, switch3);
         }
         yield return new WaitForSeconds(1.0f);
+        resetting = false;
         switch1.layer = 8;
         switch2.layer = 8;
         switch3.layer = 8;

@@ -1,7 +1,8 @@
 /*
  * Shows the prologue: text types out from inputText into displayText while a spinner turns and a
  * skip prompt fades in and out. With no input, the next scene starts loading after about 77 s.
- * Space or joystick button 4 shows the full text at once and loads the scene immediately.
+ * Space or joystick button 4 shows the full text at once and loads the scene immediately; done
+ * keeps the scene from loading a second time.
  */
 using UnityEngine;
 using System.Collections;
@@ -39,8 +40,9 @@ public class PrologueLoader : MonoBehaviour
         // Turns the spinner 60 degrees per second clockwise, independent of frame rate.
         Spin.transform.Rotate(new Vector3(0f, 0f, -1f) * Time.deltaTime * 60);
 
-        if (Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.Joystick1Button4))
+        if (!done && (Input.GetKeyDown(KeyCode.Space) || Input.GetKeyDown(KeyCode.Joystick1Button4)))
         {
+            done = true;
             StopCoroutine("Type");
             StopCoroutine("LoadNewScene");
             displayText.text = inputText.text;
@@ -75,6 +77,7 @@ public class PrologueLoader : MonoBehaviour
 
         yield return new WaitForSeconds(65.0f);
 
+        done = true;
         AsyncOperation async = SceneManager.LoadSceneAsync(scene);
 
         while (!async.isDone)

@@ -50,12 +50,13 @@ public class GameTests
         Assert.Equal(story, Get<Text>("DisplayText").text);
         Assert.DoesNotContain("load scene", Run(null, "wait 62.4"));
         Assert.Contains("load scene 2", Run(null, "wait 0.2"));
+        Assert.DoesNotContain("load scene", Run(null, "key Space", "wait 0.1"));
     }
 
     [Fact]
     public void PrologueSpaceShowsTheWholeStoryAndLoadsAtOnce()
     {
-        Run("prologue", "wait 3", "key Space", "wait 80");
+        Run("prologue", "wait 3", "key Space", "wait 0.5", "key Space", "wait 80");
         Assert.Equal(Get<Text>("InputText").text, Get<Text>("DisplayText").text);
         Assert.Equal(new[] { 2 }, SceneManager.loads);
     }
@@ -119,7 +120,7 @@ public class GameTests
     {
         string log = Run("main", "wait 839");
         Assert.DoesNotContain("CollarBeep", log);
-        Assert.Contains("sound CollarBeep CollarBeepClip", Run(null, "wait 2"));
+        Assert.Single(Run(null, "wait 2").Split('\n'), line => line == "sound CollarBeep CollarBeepClip");
 
         log = Run(null, "wait 61");
         Assert.True(DataManager.Ins.dying);
